@@ -129,9 +129,8 @@ public class ZenraRix
 	{
 	// We will create the ISWD registry key if it does not exist.
 		Microsoft.Win32.RegistryKey system = Microsoft.Win32.Registry.LocalMachine;
-		// OpenSubKey returns null when the key is absent, and the resulting exception leaves o at
-		// the default path. Opening for write needs rights to HKLM.
-		system = system.OpenSubKey(@"SOFTWARE\Zalrotor\", true);
+		// Opening for write needs rights to HKLM.
+		system = system.CreateSubKey(@"SOFTWARE\Zalrotor\");
 		o = system.GetValue("InstalledSoftwareDatabase");
 		// When the value is missing, it is set to the default path, so later calls read the same
 		// location.
