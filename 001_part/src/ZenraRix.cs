@@ -215,21 +215,21 @@ public class ZenraRix
 		  string returnString = theString.Substring( 0, pos ) + ".";
 
 		  // Find the second number
-		  int pos2 = theString.IndexOf(" ", pos + 1);
+		  int pos2 = theString.IndexOfAny(theChars, pos + 1);
 		  if (pos2 < 0)
 		  {
 			  return theString;
 		  }
 
-		  // This takes the text from after the second space up to the last digit in the string. A
-		  // null input throws, and the catch returns it unchanged.
-		  int len = theString.LastIndexOfAny(theChars) - pos2;
+		  // This takes the text from the first digit after the first space up to the last digit in
+		  // the string. A null input throws, and the catch returns it unchanged.
+		  int len = theString.LastIndexOfAny(theChars) - pos2 + 1;
 		  if (len < 0)
 		  {
 			  return theString;
 		  }
 
-		  string digits = theString.Substring(pos2 + 1, len);
+		  string digits = theString.Substring(pos2, len);
 		  returnString += digits;
 		  return returnString;
 	  }
