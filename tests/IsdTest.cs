@@ -8,7 +8,8 @@ using Xunit;
 
 /// <summary>
 /// Each test works in a temporary folder of its own, which is also the working folder while it
-/// runs (so C:\Zalrotor\ lands in it), against a registry kept in a temporary folder that has no Zalrotor key when it starts.
+/// runs (so C:\Zalrotor\ lands in it), against a registry kept in a temporary folder that has no
+/// Zalrotor key when the test starts.
 /// </summary>
 public abstract class IsdTest : IDisposable
 {
@@ -26,7 +27,7 @@ public abstract class IsdTest : IDisposable
 	{
 		Directory.CreateDirectory(dir);
 		Environment.CurrentDirectory = dir;
-		// Saves back the database up into this folder, which must exist.
+		// Each save backs the database up into C:\Zalrotor\xml.bak\, which must exist.
 		Directory.CreateDirectory(Path.Combine(dir, "C:", "Zalrotor", "xml.bak"));
 		// Mono keeps a key apart for each spelling of its name, so the tests spell it as ZenraRix
 		// does, with the trailing backslash.
