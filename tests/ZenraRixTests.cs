@@ -86,6 +86,12 @@ public class ZenraRixTests : IsdTest
 		Assert.Equal("2", ZenraRix.getFeature("Performance DPO Firmware", "CHANNELCOUNT"));
 		Assert.Equal("en", ZenraRix.getFeature("EMC", "LANGUAGE"));
 		Assert.Equal(1, Select(ZenraRix.cfgFile, "//WORKPRODUCT[NAME='Performance DPO Firmware']/FEATURES/CHANNELCOUNT").Count);
+
+		// A database that another program holds open for reading cannot be written.
+		using (new FileStream(ZenraRix.cfgFile, FileMode.Open, FileAccess.Read, FileShare.Read))
+		{
+			Assert.False(ZenraRix.setFeature("EMC", "LANGUAGE", "de"));
+		}
 	}
 
 	[Fact]

@@ -968,7 +968,8 @@ public class ZenraRix
 		  }
 		  catch
 		  {
-			  
+			  // The callers report a failed save as false.
+			  throw;
 		  }
 	  }
   }
