@@ -25,6 +25,10 @@ public class LoadSRMintoISDTests : IsdTest
 		Assert.Equal(1, scope.Count);
 		Assert.Equal("2.0", scope[0].SelectSingleNode("VERSION").InnerText);
 		Assert.Equal("1.0", Select(isd, "//WORKPRODUCT[NAME='Other']/VERSION")[0].InnerText);
+
+		// A key with no predicate names the element that is created when none is there.
+		Assert.True(ZenraRix.replaceElement("/ZalrotorInstalledSoftwareDatabase/NOTES", scope[0]));
+		Assert.Equal("Scope", Select(isd, "/ZalrotorInstalledSoftwareDatabase/NOTES/NAME")[0].InnerText);
 	}
 
 	[Fact]

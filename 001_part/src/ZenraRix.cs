@@ -910,6 +910,9 @@ public class ZenraRix
 			  // Create element with the key name and then proceed to append node as a child
 			  int pos1 = key.LastIndexOf("/") + 1;
 			  int len = key.LastIndexOf("[") - pos1;
+			  // A key with no bracketed predicate after its last '/' names the element up to its end.
+			  if( len < 0 )
+				  len = key.Length - pos1;
 			  keyString = key.Substring( pos1, len );
 			  System.Xml.XmlElement theElement = doc.CreateElement( keyString );
 			  oldNode = doc.DocumentElement.AppendChild( theElement );
