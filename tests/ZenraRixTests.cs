@@ -72,6 +72,9 @@ public class ZenraRixTests : IsdTest
 		Assert.Equal("", ZenraRix.getVersion("Performance DPO Firmware", "Missing"));
 		Assert.Equal("", ZenraRix.getFeature("Performance DPO Firmware", "MISSING"));
 		Assert.Equal("", ZenraRix.getField("//MISSING"));
+
+		ZenraRix.cfgFile = Path.Combine(dir, "Missing.xml");
+		Assert.Equal("", ZenraRix.GetValue("//NAME"));
 	}
 
 	[Fact]

@@ -1020,11 +1020,11 @@ public class ZenraRix
       // and extract the value corresponding to <Key>
 	  System.Xml.XmlDocument doc = new System.Xml.XmlDocument();
 	  object objOut = string.Empty;
-      loadDoc(doc);
       string sKey = key;
       // Try to grab the requested value.
       try
       {
+		    loadDoc(doc);
 		    System.Xml.XmlNode xnode = doc.SelectSingleNode( sKey );
 		    if( xnode != null )
 		    {
