@@ -15,10 +15,10 @@ public class LoadSRMintoISD
       {
       // "-remove" is checked before any file test, so the second argument here is a work product
       // name, not a path.
-      if(args[0].ToString() == "-remove") {RemoveWorkProduct(args[1].ToString());}
+      if(args[0] == "-remove") {RemoveWorkProduct(args[1]);}
       else {   
       
-      if(File.Exists(args[0].ToString()) && File.Exists(args[1].ToString())) 
+      if(File.Exists(args[0]) && File.Exists(args[1])) 
       {
       LoadISD(args[0], args[1]);
       }

@@ -160,12 +160,10 @@ public class ZenraRix
 		// edited copy on disk is kept.
 		if ( !System.IO.File.Exists(xslFile) )
 		{
-			System.IO.FileStream xslFileStream = null; 
-			xslFileStream = new System.IO.FileStream(xslFile, System.IO.FileMode.Create, System.IO.FileAccess.ReadWrite);
+			System.IO.FileStream xslFileStream = new System.IO.FileStream(xslFile, System.IO.FileMode.Create, System.IO.FileAccess.ReadWrite);
 			System.IO.StreamWriter sw = new System.IO.StreamWriter(xslFileStream, new System.Text.UTF8Encoding());
 			System.Reflection.Assembly assembly = System.Reflection.Assembly.GetExecutingAssembly();
-			System.IO.Stream xslStream = null;
-			xslStream = assembly.GetManifestResourceStream("ZenraRix.BeltaraISD.xsl");
+			System.IO.Stream xslStream = assembly.GetManifestResourceStream("ZenraRix.BeltaraISD.xsl");
 			System.IO.StreamReader sr = new System.IO.StreamReader(xslStream);
 			string xslStyle = sr.ReadToEnd();
 			sw.Write(xslStyle);
@@ -257,7 +255,7 @@ public class ZenraRix
 		  loadDoc(doc);
 		  System.Xml.XmlNode xnode = doc.SelectSingleNode( xpath );
 		  if( xnode != null )
-			  returnVal = System.Convert.ToString(xnode.InnerText);
+			  returnVal = xnode.InnerText;
 	  }
 	  catch{}
 	  finally{}
@@ -281,7 +279,7 @@ public class ZenraRix
 	  {
 		  System.Xml.XmlDocument doc = new System.Xml.XmlDocument();
 		  loadDoc(doc);
-		  retVal = (System.Xml.XmlNode)doc.SelectSingleNode( xpath );
+		  retVal = doc.SelectSingleNode( xpath );
 	  }
 	  catch{}
 	  finally{}
@@ -308,7 +306,7 @@ public class ZenraRix
 		  // quote breaks the expression. That error is caught, and an empty string is returned.
 		  System.Xml.XmlNode xnode = doc.SelectSingleNode( "/ZalrotorInstalledSoftwareDatabase/WORKPRODUCT[NAME=\"" + workproductName + "\"]/VERSION" );
 		  if( xnode != null )
-			  retVal = System.Convert.ToString(xnode.InnerText);
+			  retVal = xnode.InnerText;
 	  }
 	  catch{}
 	  finally{}
@@ -335,7 +333,7 @@ public class ZenraRix
 		  System.Xml.XmlNode xnode = doc.SelectSingleNode( "/ZalrotorInstalledSoftwareDatabase/WORKPRODUCT[NAME=\""
 			  + workproductName + "\"]/COMPONENT[NAME=\"" + componentName +"\"]/VERSION" );
 		  if( xnode != null )
-			  retVal = System.Convert.ToString(xnode.InnerText);
+			  retVal = xnode.InnerText;
 	  }
 	  catch{}
 	  finally{}
@@ -360,7 +358,7 @@ public class ZenraRix
 		  System.Xml.XmlNode xnode = doc.SelectSingleNode( "/ZalrotorInstalledSoftwareDatabase/WORKPRODUCT[NAME=\""
 			  + workproductName + "\"]/FEATURES/" + featureName );
 		  if( xnode != null )
-			  return System.Convert.ToString(xnode.InnerText);
+			  return xnode.InnerText;
 	  }
 	  catch{}
 	  finally{}
@@ -901,10 +899,7 @@ public class ZenraRix
 	  {
 		  System.Xml.XmlDocument doc = new System.Xml.XmlDocument();
 		  loadDoc(doc);
-		  System.Xml.XmlNode oldNode = null;
-		  string keyString = key;
-
-		  oldNode = (System.Xml.XmlNode) doc.SelectSingleNode( key );
+		  System.Xml.XmlNode oldNode = doc.SelectSingleNode( key );
 		  if( oldNode == null )
 		  {
 			  // Create element with the key name and then proceed to append node as a child
@@ -913,7 +908,7 @@ public class ZenraRix
 			  // A key with no bracketed predicate after its last '/' names the element up to its end.
 			  if( len < 0 )
 				  len = key.Length - pos1;
-			  keyString = key.Substring( pos1, len );
+			  string keyString = key.Substring( pos1, len );
 			  System.Xml.XmlElement theElement = doc.CreateElement( keyString );
 			  oldNode = doc.DocumentElement.AppendChild( theElement );
 		  }
@@ -1020,12 +1015,11 @@ public class ZenraRix
       // and extract the value corresponding to <Key>
 	  System.Xml.XmlDocument doc = new System.Xml.XmlDocument();
 	  object objOut = string.Empty;
-      string sKey = key;
       // Try to grab the requested value.
       try
       {
 		    loadDoc(doc);
-		    System.Xml.XmlNode xnode = doc.SelectSingleNode( sKey );
+		    System.Xml.XmlNode xnode = doc.SelectSingleNode( key );
 		    if( xnode != null )
 		    {
 			    objOut = xnode.InnerText;
