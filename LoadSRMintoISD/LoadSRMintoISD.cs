@@ -9,7 +9,7 @@ public class LoadSRMintoISD
 {
    public static void Main(string[]  args)
    {
-      string test;
+      string srmPath;
  
       if(args.Length == 2)
       {
@@ -26,11 +26,11 @@ public class LoadSRMintoISD
       {
       // Neither argument is a file on its own, so the two are rejoined with one space in case the
       // shell split a single SRM path at a space; the database path then comes from ZenraRix.
-      test = args[0] + " " + args[1];
+      srmPath = args[0] + " " + args[1];
  
-      if (File.Exists(test)) 
+      if (File.Exists(srmPath)) 
       {
-      LoadISD(test, ZenraRix.getISWDPath());
+      LoadISD(srmPath, ZenraRix.getISWDPath());
       }
       else   
       {

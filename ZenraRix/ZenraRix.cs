@@ -56,14 +56,14 @@ class AppListEntryWithAppNum : System.IComparable
 	/// </summary>
 	public int CompareTo (object obj)
 	{
-		AppListEntryWithAppNum correctElementOrder;
+		AppListEntryWithAppNum other;
 		
-		correctElementOrder = (AppListEntryWithAppNum) obj;
-		if (appNumber > correctElementOrder.appNumber) {
+		other = (AppListEntryWithAppNum) obj;
+		if (appNumber > other.appNumber) {
 			return (1);
 		}
 		else {
-			if (correctElementOrder.appNumber == appNumber) {
+			if (other.appNumber == appNumber) {
 				return (0);
 			}
 		}
@@ -123,24 +123,24 @@ public class ZenraRix
   
   public static string getISWDPath()
   {
-	Object o = @"C:\Zalrotor\ISD.xml";
+	Object isdPath = @"C:\Zalrotor\ISD.xml";
 	  
 	try 
 	{
 	// We will create the ISWD registry key if it does not exist.
-		Microsoft.Win32.RegistryKey system = Microsoft.Win32.Registry.LocalMachine;
+		Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine;
 		// Opening for write needs rights to HKLM.
-		system = system.CreateSubKey(@"SOFTWARE\Zalrotor\");
-		o = system.GetValue("InstalledSoftwareDatabase");
+		key = key.CreateSubKey(@"SOFTWARE\Zalrotor\");
+		isdPath = key.GetValue("InstalledSoftwareDatabase");
 		// When the value is missing, it is set to the default path, so later calls read the same
 		// location.
-		if( o == null )
+		if( isdPath == null )
 		{
-			system.SetValue("InstalledSoftwareDatabase", @"C:\Zalrotor\ISD.xml");
-			o = system.GetValue("InstalledSoftwareDatabase");
+			key.SetValue("InstalledSoftwareDatabase", @"C:\Zalrotor\ISD.xml");
+			isdPath = key.GetValue("InstalledSoftwareDatabase");
 		}
 	
-		string cfgFileDir = System.IO.Directory.GetParent(o.ToString()).ToString();
+		string cfgFileDir = System.IO.Directory.GetParent(isdPath.ToString()).ToString();
 		if ( !System.IO.Directory.Exists(cfgFileDir) )
 		{
 			System.IO.Directory.CreateDirectory(cfgFileDir);
@@ -173,9 +173,9 @@ public class ZenraRix
 		}
 		// A new, empty database gets a stylesheet reference relative to its own folder. The
 		// stylesheets directory created above must sit beside it for this to resolve.
-		if ( !System.IO.File.Exists(o.ToString())  )
+		if ( !System.IO.File.Exists(isdPath.ToString())  )
 		{
-			System.Xml.XmlTextWriter xtw = new System.Xml.XmlTextWriter(o.ToString(),System.Text.Encoding.GetEncoding("UTF-8"));
+			System.Xml.XmlTextWriter xtw = new System.Xml.XmlTextWriter(isdPath.ToString(),System.Text.Encoding.GetEncoding("UTF-8"));
 			xtw.WriteStartDocument();
 			xtw.WriteProcessingInstruction("xml-stylesheet", "type='text/xsl' href='stylesheets\\BeltaraISD.xsl'");
 			xtw.WriteStartElement("ZalrotorInstalledSoftwareDatabase", "");
@@ -187,7 +187,7 @@ public class ZenraRix
 	finally {}
 
 	// The cast throws if the registry value is not a string. This happens outside the try.
-	return (string) o;
+	return (string) isdPath;
   }
 
   /// <summary>
@@ -472,7 +472,7 @@ public class ZenraRix
 
   /// <summary>
   /// This function returns a list of all applications that are enabled
-  /// for the oscilloscope. One of the entries in the ApListEntry struct will
+  /// for the oscilloscope. One of the entries in the AppListEntry struct will
   /// be the full name of the application. The base application name is the
   /// first one in the list.
   /// </summary>
@@ -484,7 +484,7 @@ public class ZenraRix
   
   /// <summary>
   /// This function returns a list of all CWOnly applications that are enabled
-  /// for the oscilloscope. One of the entries in the ApListEntry struct will
+  /// for the oscilloscope. One of the entries in the AppListEntry struct will
   /// be the full name of the application. The base application name is the
   /// first one in the list.
   /// </summary>
@@ -507,8 +507,8 @@ public class ZenraRix
 			  opType = "TYPE = 'APP'";
 		  }
 		  
-		  System.Collections.ArrayList strList = new System.Collections.ArrayList();
-		  System.Collections.ArrayList aptListWithAppNum = new System.Collections.ArrayList();
+		  System.Collections.ArrayList entryList = new System.Collections.ArrayList();
+		  System.Collections.ArrayList entryListWithAppNum = new System.Collections.ArrayList();
 		  System.Xml.XmlNodeList menuEntryNodeList = doc.SelectNodes("descendant::WORKPRODUCT[" + opType + "]/COMPONENT/OPTION");
 		  if (0 == menuEntryNodeList.Count)
 			  return null;
@@ -551,36 +551,36 @@ public class ZenraRix
 				  
 				  AppListEntry ale = new AppListEntry(menu, menuName, target);
 
-				  AppListEntryWithAppNum aptwan = new AppListEntryWithAppNum();
-				  aptwan.appEntry = ale;
-				  aptwan.appNumber = int.Parse(appNum);
+				  AppListEntryWithAppNum entryWithAppNum = new AppListEntryWithAppNum();
+				  entryWithAppNum.appEntry = ale;
+				  entryWithAppNum.appNumber = int.Parse(appNum);
 				  
 				  // Contains compares the struct field by field, so an option that repeats an
 				  // already listed menu, menu name and target is dropped. The first one seen keeps
 				  // its app number.
-				  if( !strList.Contains(aptwan.appEntry) )
+				  if( !entryList.Contains(entryWithAppNum.appEntry) )
 				  {
-					  strList.Add( aptwan.appEntry );
-					  aptListWithAppNum.Add( aptwan );
+					  entryList.Add( entryWithAppNum.appEntry );
+					  entryListWithAppNum.Add( entryWithAppNum );
 				  }
 			  }
 		  }
 
-		  if( 0 == aptListWithAppNum.Count )
+		  if( 0 == entryListWithAppNum.Count )
 			  return null;
 
 		  // Entries are ordered by app number. ArrayList.Sort is not stable, so entries with equal
 		  // numbers may come out in any order.
-		  aptListWithAppNum.Sort();
+		  entryListWithAppNum.Sort();
 
 		  // Convert the list to an array so we can return only the AppListEntry structure
-		  AppListEntry[] retVal = new AppListEntry[aptListWithAppNum.Count];
+		  AppListEntry[] retVal = new AppListEntry[entryListWithAppNum.Count];
 		  int i = 0;
 
-		  foreach( object obj in aptListWithAppNum )
+		  foreach( object obj in entryListWithAppNum )
 		  {
-			  AppListEntryWithAppNum theAppNum = (AppListEntryWithAppNum)obj;
-			  retVal[i++] = theAppNum.appEntry;
+			  AppListEntryWithAppNum theEntry = (AppListEntryWithAppNum)obj;
+			  retVal[i++] = theEntry.appEntry;
 		  }
         
 		  return retVal;
@@ -850,7 +850,7 @@ public class ZenraRix
   /// If a value is not passed in, or if an error occurs, the function
   /// will return false.
   /// </summary>
-  /// <param name="Enter key">Xpath expression that identifies the position of node to be removed.</param>
+  /// <param name="key">Xpath expression that identifies the position of node to be removed.</param>
   /// <returns>True if successful or false for any erors.</returns>
   public static bool removeElement( string key )
   {
@@ -890,8 +890,8 @@ public class ZenraRix
   /// If a value is not passed in, or if an error occurs, the function
   /// will return false.
   /// </summary>
-  /// <param name="Enter key">Xpath expression that identifies the position of node to be removed.</param>
-  /// <param name="Enter key">Node to be inserted/replaced in the xml doc.</param>
+  /// <param name="key">Xpath expression that identifies the position of node to be replaced.</param>
+  /// <param name="newNode">Node to be inserted/replaced in the xml doc.</param>
   /// <returns>True if successful or false for any erors.</returns>
   public static bool replaceElement(string key, System.Xml.XmlNode newNode)
   {
@@ -976,7 +976,7 @@ public class ZenraRix
   /// Loads the configuration file into a given XmlDocument
   /// object so that we can manipulate it.
   /// </summary>
-  /// <param name="XmlDocument">An initialized XmlDocument object</param>
+  /// <param name="doc">An initialized XmlDocument object</param>
   private static void loadDoc(System.Xml.XmlDocument doc)
   {
       // With no resolver, external DTDs and entities are not fetched while loading.
